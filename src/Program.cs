@@ -15,7 +15,7 @@ namespace Lordalix
         static void Main(string[] args)
         {
             Prtg info;
-            Config cfg = Config.Instance;
+            Config.Config cfg = Config.Config.Instance;
 
             cfg.Items.Add(new ConfigItem("Host", "host", "The host address of the server", true));
             cfg.Items.Add(new ConfigItem("User", "user", "The user to login", true));
@@ -108,9 +108,7 @@ namespace Lordalix
                 } 
                 catch (TimeoutException e)
                 {
-                    // The timeout message is appended with no separator, so "Timeout" runs
-                    // straight into the exception text.
-                    info = new Prtg("Timeout" + e.Message, true);
+                    info = new Prtg("Timeout: " + e.Message, true);
                     Console.WriteLine(info.ToString());
                 }
                 catch (NetApp.Manage.NaAuthException e)
