@@ -14,14 +14,12 @@ def tags(values):
     return ''.join('<%s>%s</%s>' % (k, escape(str(v)), k) for k, v in values.items())
 
 
-def answer(api):
-    name = api.tag.replace(NS, '')
+def answer(name, uuid):
     if name == 'system-get-version':
         version = tags(dict(zip(['generation', 'major', 'minor'], data['version'])))
         return '<version-tuple><system-version-tuple>%s</system-version-tuple></version-tuple>' % version
     if name == 'system-get-ontapi-version':
         return tags(dict(zip(['major-version', 'minor-version'], data['ontapi'])))
-    uuid = api.findtext('%sinstance-uuids/%sinstance-uuid' % (NS, NS))
     if name == 'perf-object-get-instances' and uuid in data['lifs']:
         counters = ''.join('<counter-data>%s</counter-data>' % tags({'name': k, 'value': v}) for k, v in data['lifs'][uuid].items())
         return '<instances><instance-data><uuid>%s</uuid><counters>%s</counters></instance-data></instances>' % (escape(uuid), counters)
@@ -37,9 +35,10 @@ class Handler(BaseHTTPRequestHandler):
             self.end_headers()
             return
         api = ET.fromstring(body)[0]
-        results = answer(api)
+        name, uuid = api.tag.replace(NS, ''), api.findtext('%sinstance-uuids/%sinstance-uuid' % (NS, NS))
+        results = answer(name, uuid)
         if results is None:
-            results = '<results status="failed" reason="%s" errno="13005"/>' % escape('No such API or LIF: %s %s' % (api.tag.replace(NS, ''), api.findtext('.//%sinstance-uuid' % NS) or ''), {'"': '&quot;'})
+            results = '<results status="failed" reason="%s" errno="13005"/>' % escape('No such API or LIF: %s %s' % (name, uuid or ''), {'"': '&quot;'})
         else:
             results = '<results status="passed">%s</results>' % results
         reply = ('<netapp version="1.0" xmlns="%s">%s</netapp>' % (NS.strip('{}'), results)).encode()
