@@ -82,22 +82,22 @@ namespace Lordalix
                     ulong sent_packet = Utils.Convert<ulong>(liflist["sent_packet"], "sent_packet");
                     // Counters are reported as absolute totals as read, so any rate comes from the
                     // monitoring side comparing successive readings.
-                    info.Results.Add(new Result("Packets sent", sent_packet) { Unit = Lordalix.Xml.UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
+                    info.Results.Add(new Result("Packets sent", sent_packet) { Unit = UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
 
                     ulong sent_errors = Utils.Convert<ulong>(liflist["sent_errors"], "sent_errors");
-                    info.Results.Add(new Result("Errors sent", sent_errors) { Unit = Lordalix.Xml.UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
+                    info.Results.Add(new Result("Errors sent", sent_errors) { Unit = UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
 
                     ulong sent_data = Utils.Convert<ulong>(liflist["sent_data"], "sent_data");
-                    info.Results.Add(new Result("Data sent", sent_data) { Unit = Lordalix.Xml.UnitType.BytesBandwidth, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
+                    info.Results.Add(new Result("Data sent", sent_data) { Unit = UnitType.BytesBandwidth, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
 
                     ulong recv_packet = Utils.Convert<ulong>(liflist["recv_packet"], "recv_packet");
-                    info.Results.Add(new Result("Packets recieved", recv_packet) { Unit = Lordalix.Xml.UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
+                    info.Results.Add(new Result("Packets recieved", recv_packet) { Unit = UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
 
                     ulong recv_errors = Utils.Convert<ulong>(liflist["recv_errors"], "recv_errors");
-                    info.Results.Add(new Result("Errors recieved", recv_errors) { Unit = Lordalix.Xml.UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
+                    info.Results.Add(new Result("Errors recieved", recv_errors) { Unit = UnitType.Count, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
 
                     ulong recv_data = Utils.Convert<ulong>(liflist["recv_data"], "recv_data");
-                    info.Results.Add(new Result("Data recieved", recv_data) { Unit = Lordalix.Xml.UnitType.BytesBandwidth, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
+                    info.Results.Add(new Result("Data recieved", recv_data) { Unit = UnitType.BytesBandwidth, Mode = ModeType.Absolute, DecimalMode = DecimalModeType.Auto });
 
                     // The text is assigned after all six results are built, so any missing counter
                     // key or failed conversion above throws first and the sensor reports an error
