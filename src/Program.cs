@@ -102,7 +102,7 @@ namespace Lordalix
                     // The text is assigned after all six results are built, so any missing counter
                     // key or failed conversion above throws first and the sensor reports an error
                     // instead of a partial OK.
-                    info.Text = ("OK - Current port: " + liflist["current_port"]);
+                    info.Text = "OK - Current port: " + liflist["current_port"];
 
                     Console.WriteLine(info.ToString());
                 } 
